@@ -132,7 +132,7 @@ namespace emerge02
 			curState = State.NULL;
 			points = new VPointsLite( picbox );
 			points.NumPointsChanged += new PointsLiteEventHandler( OnNumPointsChanged );
-			points.CurState = VPointsLite.State.DRAWING;
+			points.CurState = VPointsLite.State.CREATING;
 			brushRed = new SolidBrush(Color.Red);
 
 			b_new.Enabled = false;
@@ -498,7 +498,7 @@ namespace emerge02
 				pointsOrg.Clear();
 			this.l_numPoints.Text = "0";
 			this.picbox.Invalidate();
-			points.CurState = VPointsLite.State.DRAWING;
+			points.CurState = VPointsLite.State.CREATING;
 			CurState = State.NULL;
 		}
 
@@ -519,7 +519,7 @@ namespace emerge02
 			
 			input.Close();
 			
-			points.CurState = VPointsLite.State.DRAWING;
+			points.CurState = VPointsLite.State.CREATING;
 			
 			// pointsOrg refers to the same object as points, not to a copy.
 			pointsOrg = points;
