@@ -445,8 +445,7 @@ namespace talleza
                     // OnMouseDown.
                     this.UnSubscribe_MouseMove(this.display);
                     this.UnSubscribe_MouseUp(this.display);
-                    // After release the state is NULL, which OnPaint treats as hidden.
-                    this.CurState = State.NULL;
+                    this.CurState = State.IDLE;
                     break;
 
             }

@@ -216,9 +216,7 @@ namespace talleza {
 			if(curState != State.MOVING)return;
 			UnSubscribe_MouseMove(display);
 			UnSubscribe_MouseUp(display);
-			// A dot left in State.NULL is skipped by OnPaint, so after a drag it is drawn only by
-			// an owner that calls Draw itself.
-			CurState = State.NULL;
+			CurState = State.IDLE;
 
 		}
 		
