@@ -95,11 +95,12 @@ namespace tests
         }
 
         [Fact]
-        public void WrittenPointsReadBackInPlaceOfOthers()
+        public void SaveAsOverALongerFileThenOpenBringsThePointsBack()
         {
             string path = Path.GetTempFileName();
-            using (BinaryWriter writer = new BinaryWriter(File.Create(path)))
-                Points(WithPoints(Square)).Write(writer);
+            File.WriteAllBytes(path, new byte[100]);
+            Form1 form = WithPoints(Square);
+            Ui.Answer(path, () => Ui.Click(form, "b_saveAs"));
             using (BinaryReader reader = new BinaryReader(File.OpenRead(path)))
             {
                 Assert.Equal(4 + 8 * 4, reader.BaseStream.Length);
@@ -109,13 +110,13 @@ namespace tests
                 Assert.Equal(200f, reader.ReadSingle());
             }
 
-            VPointsLite other = Points(WithPoints(5, 5));
-            using (BinaryReader reader = new BinaryReader(File.OpenRead(path)))
-                other.Read(reader);
+            Form1 other = WithPoints(5, 5);
+            Ui.Answer(path, () => Ui.Click(other, "b_open"));
             File.Delete(path);
-            Assert.Equal(4, other.Count);
-            Assert.Equal(100f, other[0].X);
-            Assert.Equal(200f, other[2].Y);
+            Assert.Equal(4, Points(other).Count);
+            Assert.Equal(100f, Points(other)[0].X);
+            Assert.Equal(200f, Points(other)[2].Y);
+            Assert.Equal(Form1.State.IDLE, other.CurState);
         }
     }
 }

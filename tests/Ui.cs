@@ -36,6 +36,30 @@ namespace tests
             Raise(Field<Button>(form, button), "OnClick", EventArgs.Empty);
         }
 
+        /// <summary>
+        /// Runs the action while a timer answers each dialog that it opens: the file name box gets
+        /// the path, and Save, Open or OK is pressed.
+        /// </summary>
+        public static void Answer(string path, Action action)
+        {
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                if (Application.OpenForms.Count == 0) return;
+                Form dialog = Application.OpenForms[Application.OpenForms.Count - 1];
+                foreach (Control c in dialog.Controls)
+                {
+                    if (c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown) c.Text = path;
+                    // Pressed from the queue, so that the timer ticks again in the next dialog.
+                    if (c is Button && (c.Text == "Save" || c.Text == "Open" || c.Text == "OK"))
+                        dialog.BeginInvoke((MethodInvoker)((Button)c).PerformClick);
+                }
+            };
+            timer.Start();
+            try { action(); }
+            finally { timer.Dispose(); }
+        }
+
         /// <summary>Raises the control's Paint on a white bitmap of its size.</summary>
         public static Bitmap Paint(Control c)
         {

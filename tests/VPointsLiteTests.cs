@@ -57,6 +57,22 @@ namespace tests
         }
 
         [Fact]
+        public void RemovedHandlersAreNoLongerCalled()
+        {
+            VPointsLite points = OnPicture();
+            int calls = 0;
+            PointsLiteEventHandler count = delegate { calls++; };
+            points.StateChanged += count;
+            points.NumPointsChanged += count;
+            points.StateChanged -= count;
+            points.NumPointsChanged -= count;
+            points.CurState = VPointsLite.State.CREATING;
+            Ui.Mouse(Ui.Field<Control>(points, "display"), "OnMouseDown", 1, 2);
+            Assert.Equal(1, points.Count);
+            Assert.Equal(0, calls);
+        }
+
+        [Fact]
         public void IndexerSetterAtCountAppends()
         {
             VPointsLite points = OnPicture(1, 2);

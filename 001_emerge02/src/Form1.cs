@@ -515,9 +515,14 @@ namespace emerge02
 			input = new FileStream(fileName,FileMode.Open,FileAccess.Read);
 			BinaryReader reader=new BinaryReader(input);
 
-			points.Read(reader);
-			
-			input.Close();
+			try
+			{
+				points.Read(reader);
+			}
+			finally
+			{
+				input.Close();
+			}
 			
 			points.CurState = VPointsLite.State.CREATING;
 			
@@ -542,7 +547,7 @@ namespace emerge02
 				return;
 
 			string fileName = dlg_Save.FileName;
-			output = new FileStream(fileName ,FileMode.OpenOrCreate,FileAccess.Write);
+			output = new FileStream(fileName ,FileMode.Create,FileAccess.Write);
 
 			BinaryWriter writer=new BinaryWriter(output);
 			// Writing starts at the beginning of the file.

@@ -469,11 +469,12 @@ namespace talleza
                 // control draw unaffected.
                 Region save = e.Graphics.Clip;
                 // Clipping to the dot's box limits this drawing to the area the dot covers.
-                e.Graphics.Clip = new Region(GetClipRectangle());
+                e.Graphics.SetClip(GetClipRectangle());
 
                 Draw(e.Graphics);
 
                 e.Graphics.Clip = save;
+                save.Dispose();
             }
         }
         

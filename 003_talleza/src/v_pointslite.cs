@@ -226,9 +226,10 @@ namespace talleza {
 				// The clip is narrowed to the dot's bounding square for this one draw and then put
 				// back, so later Paint subscribers see the clip they expect.
 				Region savRegion = e.Graphics.Clip;
-				e.Graphics.Clip = new Region(GetClipRectangle());
+				e.Graphics.SetClip(GetClipRectangle());
 				Draw(e.Graphics);
 				e.Graphics.Clip = savRegion;
+				savRegion.Dispose();
 			}
 		}
 		private RectangleF GetClipRectangle() {
@@ -285,12 +286,12 @@ namespace talleza {
 		private int th = 0; //tmp
 		private PointsLiteEventHandler stateChangedHandlers = null;
 		public event PointsLiteEventHandler StateChanged {
-			add { stateChangedHandlers += new PointsLiteEventHandler(value); }
+			add { stateChangedHandlers += value; }
 			remove { stateChangedHandlers -= value;}
 		}
 		private PointsLiteEventHandler numPointsChangedHandlers = null;
 		public event PointsLiteEventHandler NumPointsChanged {
-			add { numPointsChangedHandlers += new PointsLiteEventHandler(value); }
+			add { numPointsChangedHandlers += value; }
 			remove { numPointsChangedHandlers -= value;}
 		}
 
