@@ -102,7 +102,7 @@ namespace emerge02
 		private State curState = State.NULL;
 
 		private System.Windows.Forms.StatusBar sb;
-		private System.Windows.Forms.GroupBox groupBox1;
+		private System.Windows.Forms.GroupBox gb_numPoints;
 		private System.Windows.Forms.Label l_numPoints;
 		private System.Windows.Forms.GroupBox gb_tickSpeed;
 		private VPointLite pointNow;
@@ -165,7 +165,7 @@ namespace emerge02
 			this.panel1 = new System.Windows.Forms.Panel();
 			this.picbox = new System.Windows.Forms.PictureBox();
 			this.b_emerge = new System.Windows.Forms.Button();
-			this.groupBox1 = new System.Windows.Forms.GroupBox();
+			this.gb_numPoints = new System.Windows.Forms.GroupBox();
 			this.l_numPoints = new System.Windows.Forms.Label();
 			this.gb_tickSpeed = new System.Windows.Forms.GroupBox();
 			this.trackbar_tickSpeed = new System.Windows.Forms.TrackBar();
@@ -178,7 +178,7 @@ namespace emerge02
 			((System.ComponentModel.ISupportInitialize)(this.sb_panelState)).BeginInit();
 			this.panel0.SuspendLayout();
 			this.panel1.SuspendLayout();
-			this.groupBox1.SuspendLayout();
+			this.gb_numPoints.SuspendLayout();
 			this.gb_tickSpeed.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.trackbar_tickSpeed)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.sb_panelHint)).BeginInit();
@@ -243,16 +243,16 @@ namespace emerge02
 			this.b_emerge.Text = "Emerge";
 			this.b_emerge.Click += new System.EventHandler(this.b_emerge_Click);
 			// 
-			// groupBox1
+			// gb_numPoints
 			// 
-			this.groupBox1.Controls.AddRange(new System.Windows.Forms.Control[] {
+			this.gb_numPoints.Controls.AddRange(new System.Windows.Forms.Control[] {
 																					this.l_numPoints});
-			this.groupBox1.Location = new System.Drawing.Point(8, 24);
-			this.groupBox1.Name = "groupBox1";
-			this.groupBox1.Size = new System.Drawing.Size(192, 56);
-			this.groupBox1.TabIndex = 4;
-			this.groupBox1.TabStop = false;
-			this.groupBox1.Text = "Number of Points";
+			this.gb_numPoints.Location = new System.Drawing.Point(8, 24);
+			this.gb_numPoints.Name = "gb_numPoints";
+			this.gb_numPoints.Size = new System.Drawing.Size(192, 56);
+			this.gb_numPoints.TabIndex = 4;
+			this.gb_numPoints.TabStop = false;
+			this.gb_numPoints.Text = "Number of Points";
 			// 
 			// l_numPoints
 			// 
@@ -300,7 +300,7 @@ namespace emerge02
 			this.b_emergeSingle.Size = new System.Drawing.Size(184, 32);
 			this.b_emergeSingle.TabIndex = 9;
 			this.b_emergeSingle.Text = "Emerge Single";
-			this.b_emergeSingle.Click += new System.EventHandler(this.button1_Click);
+			this.b_emergeSingle.Click += new System.EventHandler(this.b_emergeSingle_Click);
 			// 
 			// b_new
 			// 
@@ -309,7 +309,7 @@ namespace emerge02
 			this.b_new.Size = new System.Drawing.Size(184, 32);
 			this.b_new.TabIndex = 10;
 			this.b_new.Text = "New";
-			this.b_new.Click += new System.EventHandler(this.button1_Click_1);
+			this.b_new.Click += new System.EventHandler(this.b_new_Click);
 			// 
 			// b_open
 			// 
@@ -318,7 +318,7 @@ namespace emerge02
 			this.b_open.Size = new System.Drawing.Size(184, 32);
 			this.b_open.TabIndex = 11;
 			this.b_open.Text = "Open";
-			this.b_open.Click += new System.EventHandler(this.button2_Click);
+			this.b_open.Click += new System.EventHandler(this.b_open_Click);
 			// 
 			// b_saveAs
 			// 
@@ -327,7 +327,7 @@ namespace emerge02
 			this.b_saveAs.Size = new System.Drawing.Size(184, 32);
 			this.b_saveAs.TabIndex = 12;
 			this.b_saveAs.Text = "Save As";
-			this.b_saveAs.Click += new System.EventHandler(this.button3_Click);
+			this.b_saveAs.Click += new System.EventHandler(this.b_saveAs_Click);
 			// 
 			// sb_panelHint
 			// 
@@ -344,7 +344,7 @@ namespace emerge02
 																		  this.b_new,
 																		  this.b_emergeSingle,
 																		  this.gb_tickSpeed,
-																		  this.groupBox1,
+																		  this.gb_numPoints,
 																		  this.b_emerge,
 																		  this.panel0,
 																		  this.sb});
@@ -355,7 +355,7 @@ namespace emerge02
 			((System.ComponentModel.ISupportInitialize)(this.sb_panelState)).EndInit();
 			this.panel0.ResumeLayout(false);
 			this.panel1.ResumeLayout(false);
-			this.groupBox1.ResumeLayout(false);
+			this.gb_numPoints.ResumeLayout(false);
 			this.gb_tickSpeed.ResumeLayout(false);
 			((System.ComponentModel.ISupportInitialize)(this.trackbar_tickSpeed)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.sb_panelHint)).EndInit();
@@ -376,7 +376,7 @@ namespace emerge02
 		}
 		/// <summary>
 		/// One pass computes a displacement for every point from the current positions, then
-		/// applies them together. Points form a ring by index: for point j, k is j+1 and mod is
+		/// applies them together. Points form a ring by index: for point j, next is j+1 and prev is
 		/// j-1, both wrapped modulo the count, so with 4 points, point 0 has neighbours 1 and 3.
 		/// </summary>
 		private void PointsEmerge( VPointsLite pts )
@@ -384,9 +384,9 @@ namespace emerge02
 			int numPts = pts.Count;
 			VPointLite disp;
 			VPointLite[] bulkDisp = new VPointLite[pts.Count];
-			int mod = numPts-1;
+			int prev = numPts-1;
 			int j=0;
-			int k=1;
+			int next=1;
 			bool flag = true;
 			while( flag )
 			{
@@ -397,7 +397,7 @@ namespace emerge02
 				{
 					if( i!=j )
 					{
-						if( i==mod || i == k )
+						if( i==prev || i == next )
 						{
 							double dist = pts[i].DistanceTo(pts[j].X,pts[j].Y);
 							VPointLite vr1 = VPointLite.SubtractPoints(pts[j].X,pts[j].Y,pts[i].X,pts[i].Y);
@@ -408,7 +408,7 @@ namespace emerge02
 						}
 						else
 						{
-							double dist = points[i].DistanceTo(pts[j].X,pts[j].Y);
+							double dist = pts[i].DistanceTo(pts[j].X,pts[j].Y);
 							VPointLite vr2 = VPointLite.SubtractPoints(pts[i].X,pts[i].Y,pts[j].X,pts[j].Y);
 							vr2.TimesEquals((float)(C/dist));
 							disp.PlusEquals( vr2.X, vr2.Y );
@@ -419,10 +419,10 @@ namespace emerge02
 				// unmoved positions.
 				bulkDisp[j] = disp;
 				j++;
-				mod++;
-				mod %= numPts;
-				k++;
-				k %= numPts;
+				prev++;
+				prev %= numPts;
+				next++;
+				next %= numPts;
 				// The loop runs exactly once per point. Only after the last one are all stored
 				// displacements added.
 				if( j==pts.Count )
@@ -453,7 +453,7 @@ namespace emerge02
 			}
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void b_emergeSingle_Click(object sender, System.EventArgs e)
 		{
 			CurState = State.EMERGE_SINGLE;
 		}
@@ -491,7 +491,7 @@ namespace emerge02
 			timer.Interval = trackbar_tickSpeed.Value;
 		}
 
-		private void button1_Click_1(object sender, System.EventArgs e)
+		private void b_new_Click(object sender, System.EventArgs e)
 		{
 			points.Clear();
 			if(pointsOrg!=null)	
@@ -502,7 +502,7 @@ namespace emerge02
 			CurState = State.NULL;
 		}
 
-		private void button2_Click(object sender, System.EventArgs e)
+		private void b_open_Click(object sender, System.EventArgs e)
 		{
 			OpenFileDialog dlg_Open = new OpenFileDialog();
 
@@ -533,7 +533,7 @@ namespace emerge02
 			this.picbox.Invalidate();
 		}
 
-		private void button3_Click(object sender, System.EventArgs e)
+		private void b_saveAs_Click(object sender, System.EventArgs e)
 		{
 			SaveFileDialog dlg_Save = new SaveFileDialog();
 
