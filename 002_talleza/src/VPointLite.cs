@@ -242,7 +242,7 @@ namespace talleza
         public void Draw(Graphics g) {
             // The dot is a circle of radius delta centred on the point; with delta 3 it fills a 6
             // by 6 box from (X-3, Y-3).
-            g.FillEllipse(brush, (float)p.X - delta, (float)p.Y - delta, 2 * delta, 2 * delta);
+            g.FillEllipse(brush, p.X - delta, p.Y - delta, 2 * delta, 2 * delta);
         }
         /// <summary>
         /// this draws
@@ -251,7 +251,7 @@ namespace talleza
         /// <param name="sBrush"></param>
         public void Draw(Graphics g, Brush sBrush)
         {
-            g.FillEllipse(sBrush, (float)p.X - delta, (float)p.Y - delta, 2 * delta, 2 * delta);
+            g.FillEllipse(sBrush, p.X - delta, p.Y - delta, 2 * delta, 2 * delta);
         }
 
 
@@ -294,9 +294,9 @@ namespace talleza
         {
             double dist2 = (x - this.p.X) * (x - this.p.X)
                           + (y - this.p.Y) * (y - this.p.Y);
-            // 16 is the square of 4, so this accepts points closer than 4 units, comparing squares
+            // Accepts points closer than hitDelta (4) units, comparing squares
             // to avoid a square root.
-            if (dist2 < 16.0) return true;
+            if (dist2 < hitDelta * hitDelta) return true;
 
             return false;
         }
@@ -375,8 +375,8 @@ namespace talleza
         }
         public void Read(BinaryReader br)
         {
-            this.p.X = (float)br.ReadSingle();
-            this.p.Y = (float)br.ReadSingle();
+            this.p.X = br.ReadSingle();
+            this.p.Y = br.ReadSingle();
         }
 
         
@@ -481,7 +481,7 @@ namespace talleza
         private RectangleF GetClipRectangle()
         {
             // Same box as the ellipse in Draw; both must use the same delta to stay aligned.
-            return new RectangleF((float)p.X - delta, (float)p.Y - delta, 2f * delta, 2f * delta);
+            return new RectangleF(p.X - delta, p.Y - delta, 2f * delta, 2f * delta);
         }
 
         #endregion

@@ -176,8 +176,8 @@ namespace talleza {
 			bw.Write(p.Y);
 		}
 		public void Read(BinaryReader br){
-			p.X = (float) br.ReadSingle();
-			p.Y = (float) br.ReadSingle();
+			p.X = br.ReadSingle();
+			p.Y = br.ReadSingle();
 		}
 
 		//.......... PRIVATE METHODS .........
@@ -283,7 +283,6 @@ namespace talleza {
 		private Pen penJoin;
 		private VPointsLite.State curState;
 		private bool bJOINED = false;
-		private int th = 0; //tmp
 		private PointsLiteEventHandler stateChangedHandlers = null;
 		public event PointsLiteEventHandler StateChanged {
 			add { stateChangedHandlers += value; }
@@ -434,7 +433,7 @@ namespace talleza {
 			// Only CREATING and IDLE react to a press; in NULL or MOVING a click does nothing.
 			switch (CurState) {
 				case State.CREATING:
-				VPointLite p = new VPointLite((float)e.X,(float)e.Y);
+				VPointLite p = new VPointLite(e.X,e.Y);
 				Add(p);
 				if(display!= null)display.Invalidate();
 				if(numPointsChangedHandlers != null)
@@ -448,8 +447,8 @@ namespace talleza {
 					point = this[n];
 					// Offset from the dot to the cursor; OnMouseMove subtracts it so the dot keeps
 					// its place relative to the cursor.
-					offsetX = (float)e.X-point.X;
-					offsetY = (float)e.Y-point.Y;
+					offsetX = e.X-point.X;
+					offsetY = e.Y-point.Y;
 					display.MouseMove += new MouseEventHandler(OnMouseMove);
 					display.MouseUp	+= new MouseEventHandler(OnMouseUp);
 					CurState = State.MOVING;
